@@ -179,7 +179,7 @@ namespace ContainerCustomizer
             for (int i = 1; i < 4; i++)
                 Fill(new Rect(outer.x, outer.y + (i * 22f), outer.width, 1f), new Color(0.24f * tint.r, 0.15f * tint.g, 0.09f * tint.b));
             Rect panel = new Rect(outer.x + 9f, outer.y + 7f, outer.width - 18f, outer.height - 14f);
-            if (style.Background != BackgroundMode.None)
+            if (style.Background != BackgroundMode.Transparent)
                 Fill(panel, style.Background == BackgroundMode.White ? Color.white : new Color(0.06f, 0.045f, 0.035f));
             Texture2D icon = IconAtlas.Get(style.Icon, style.IconMode);
             // A scale of 2 gives a 48 px icon. With no texture the icon takes no space and the
