@@ -40,7 +40,7 @@ public sealed class Plugin : BaseUnityPlugin
         // server gets no patches and no controller.
         if (!Application.isBatchMode)
         {
-            // Harmony is keyed by the plugin Guid so UnpatchSelf in OnDestroy removes exactly
+            // Harmony is keyed by the plugin Guid so UnpatchAll(Guid) in OnDestroy removes exactly
             // these patches.
             _harmony = new Harmony(Guid);
             _harmony.PatchAll(typeof(Plugin).Assembly);
@@ -52,7 +52,7 @@ public sealed class Plugin : BaseUnityPlugin
     private void OnDestroy()
     {
         // Null-conditional because no Harmony instance exists in batch mode.
-        _harmony?.UnpatchSelf();
+        _harmony?.UnpatchAll(Guid);
         VikingSkin.Dispose();
         MenuFonts.Dispose();
         IconAtlas.Dispose();
