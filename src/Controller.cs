@@ -37,7 +37,7 @@ internal sealed class Controller : MonoBehaviour
     internal bool EditorResizing;
     internal float EditorResizeStartY, EditorResizeStartHeight;
     internal Vector2 SearchScroll, EditorScroll;
-    internal int IconTab, EditorSection, ColorTarget, ColorEditMode;
+    internal int EditorSection, ColorTarget, ColorEditMode;
     internal bool ShowRecent, ShowEmojiFilters;
     internal Vector2 EmojiScroll;
     internal bool ShowFavorites, ShowItemPicker;
@@ -118,7 +118,7 @@ internal sealed class Controller : MonoBehaviour
             {
                 // Editor view state is reset on open so tabs, filters and scroll from the previous
                 // container do not carry over.
-                if (handle.CanEdit()) { OpenCursor(); Editing = handle; Draft = handle.Read(); IconTab = 1; EmojiGroup = "all"; ShowEmojiFilters = false; EmojiQuery = ""; ShowFavorites = false; ShowRecent = false; EmojiScroll = Vector2.zero; Status = ""; }
+                if (handle.CanEdit()) { OpenCursor(); Editing = handle; Draft = handle.Read(); EditorSection = 1; EmojiGroup = "all"; ShowEmojiFilters = false; EmojiQuery = ""; ShowFavorites = false; ShowRecent = false; EmojiScroll = Vector2.zero; Status = ""; }
                 else ShowStatus(Strings.Get("no_permission"));
             }
             else ShowStatus(Strings.Get("no_target"));

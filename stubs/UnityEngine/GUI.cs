@@ -166,7 +166,8 @@ namespace UnityEngine
                 e.Use();
             }
             else if (e.type == EventType.MouseUp && GUIUtility.hotControl == id) { GUIUtility.hotControl = 0; e.Use(); }
-            GUIPasses.Record("slider", r, "", value.ToString("0.###", CultureInfo.InvariantCulture));
+            var record = GUIPasses.Record("slider", r, "", value.ToString("0.###", CultureInfo.InvariantCulture));
+            if (record != null) record.Range = new Vector2(leftValue, rightValue);
             return value;
         }
     }

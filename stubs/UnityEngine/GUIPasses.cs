@@ -28,6 +28,8 @@ namespace UnityEngine
         public int WindowId { get; internal set; }
         // GUI.color when it was drawn.
         public Color Color { get; internal set; }
+        // Host-only: a slider's (leftValue, rightValue), so the host can drag it to a value; zero otherwise.
+        public Vector2 Range { get; internal set; }
         public override string ToString() => $"#{Index} {Kind} \"{Text}\"{(Value != null ? " = " + Value : "")} {Rect}";
     }
 
@@ -142,15 +144,17 @@ namespace UnityEngine
         internal static bool Hit(Rect local) => local.Contains(Event.current.mousePosition) && Top.Clip.Contains(passMouse);
 
         // Adds a record when this is the Repaint pass.
-        internal static void Record(string kind, Rect local, string text, string value = null, bool focused = false)
+        internal static GUIRecord Record(string kind, Rect local, string text, string value = null, bool focused = false)
         {
-            if (PassType != EventType.Repaint) return;
+            if (PassType != EventType.Repaint) return null;
             var screen = ToScreen(local);
-            records.Add(new GUIRecord
+            var record = new GUIRecord
             {
                 Index = records.Count + 1, Kind = kind, Text = text ?? "", Value = value, Rect = screen, Enabled = GUI.enabled,
                 Visible = screen.Overlaps(Top.Clip), Focused = focused, WindowId = Top.WindowId, Color = GUI.color
-            });
+            };
+            records.Add(record);
+            return record;
         }
     }
 }
