@@ -18,7 +18,7 @@ namespace BepInEx.Configuration
         public object DefaultValue { get; }
         public ConfigDescription Description { get; }
         public abstract Type SettingType { get; }
-        public abstract object BoxedValue { get; set; }
+        public abstract object BoxedValue { get; }
     }
 
     public sealed class ConfigEntry<T> : ConfigEntryBase
@@ -45,7 +45,7 @@ namespace BepInEx.Configuration
             }
         }
 
-        public override object BoxedValue { get => Value; set => Value = (T)value; }
+        public override object BoxedValue => Value;
 
         // The value read from the file, taken without saving.
         internal void Load(T value) => m_value = Clamp(value);
@@ -67,17 +67,13 @@ namespace BepInEx.Configuration
 
     public abstract class AcceptableValueBase
     {
-        protected AcceptableValueBase(Type valueType) { ValueType = valueType; }
-
-        public Type ValueType { get; }
         public abstract object Clamp(object value);
-        public abstract bool IsValid(object value);
         public abstract string ToDescriptionString();
     }
 
     public class AcceptableValueRange<T> : AcceptableValueBase where T : IComparable
     {
-        public AcceptableValueRange(T minValue, T maxValue) : base(typeof(T))
+        public AcceptableValueRange(T minValue, T maxValue)
         {
             if (maxValue == null || minValue == null) throw new ArgumentNullException(maxValue == null ? nameof(maxValue) : nameof(minValue));
             if (minValue.CompareTo(maxValue) > 0) throw new ArgumentException("minValue must be lower than maxValue");
@@ -95,7 +91,6 @@ namespace BepInEx.Configuration
             return value;
         }
 
-        public override bool IsValid(object value) => MinValue.CompareTo(value) <= 0 && MaxValue.CompareTo(value) >= 0;
 
         public override string ToDescriptionString() => "Acceptable value range: From " + TomlText.Write(MinValue) + " to " + TomlText.Write(MaxValue);
     }

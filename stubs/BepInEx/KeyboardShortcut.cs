@@ -41,9 +41,5 @@ namespace BepInEx.Configuration
 
         public bool Equals(KeyboardShortcut other) =>
             MainKey == other.MainKey && new HashSet<KeyCode>(Modifiers).SetEquals(other.Modifiers);
-        public override bool Equals(object obj) => obj is KeyboardShortcut other && Equals(other);
-        public override int GetHashCode() => Modifiers.Aggregate((int)MainKey * 397, (hash, key) => hash ^ (int)key);
-        public static bool operator ==(KeyboardShortcut a, KeyboardShortcut b) => a.Equals(b);
-        public static bool operator !=(KeyboardShortcut a, KeyboardShortcut b) => !a.Equals(b);
     }
 }

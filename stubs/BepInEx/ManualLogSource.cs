@@ -19,7 +19,5 @@ namespace BepInEx.Logging
         public void Log(string level, object data) => Written?.Invoke(level, SourceName, data?.ToString() ?? "");
         public void LogInfo(object data) => Log("Info", data);
         public void LogWarning(object data) => Log("Warning", data);
-        public void LogError(object data) => Log("Error", data);
-        public void LogDebug(object data) => Log("Debug", data);
     }
 }

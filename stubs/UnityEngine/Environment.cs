@@ -9,8 +9,7 @@ namespace UnityEngine
         // Host-settable: the window size in pixels (default 1920x1080).
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi { get; set; } = 96f;
-        internal static void Reset() { width = 1920; height = 1080; dpi = 96f; }
+        internal static void Reset() { width = 1920; height = 1080; }
     }
 
     public static class Cursor
@@ -25,8 +24,7 @@ namespace UnityEngine
         // Host-settable flags.
         public static bool isBatchMode { get; set; }
         public static bool isFocused { get; set; } = true;
-        public static bool isPlaying { get; set; } = true;
-        internal static void Reset() { isBatchMode = false; isFocused = true; isPlaying = true; }
+        internal static void Reset() { isBatchMode = false; isFocused = true; }
     }
 
     public static class Time
@@ -34,13 +32,12 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
         internal static void Advance(float dt)
         {
-            frameCount++; deltaTime = unscaledDeltaTime = dt; time += dt; unscaledTime += dt;
+            frameCount++; deltaTime = dt; time += dt; unscaledTime += dt;
         }
-        internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = 0; frameCount = 0; }
+        internal static void Reset() { time = unscaledTime = deltaTime = 0; frameCount = 0; }
     }
 
     public static class Input
@@ -49,12 +46,10 @@ namespace UnityEngine
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
-        // True during the frame in which the key turned held / released.
+        // True during the frame in which the key turned held.
         public static bool GetKeyDown(KeyCode key) => frameStart.Contains(key) && !prevHeld.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !frameStart.Contains(key) && prevHeld.Contains(key);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
         public static float GetAxisRaw(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static bool anyKey => held.Count > 0;
         // Host-settable: pixels from the bottom-left of the screen.
         public static Vector3 mousePosition { get; set; }
 
@@ -62,8 +57,6 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool isHeld) { if (isHeld) held.Add(key); else held.Remove(key); }
         // Host-only: an axis value, kept until set again.
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
-        // Host-only: same as setting mousePosition.
-        public static void SetMousePosition(Vector3 position) => mousePosition = position;
 
         // Frame start: the key edges are those between the previous frame and now.
         internal static void Advance()

@@ -3,7 +3,7 @@
 // window or scroll view. Outside the passes Event.current is null.
 namespace UnityEngine
 {
-    public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout, Used, Ignore }
+    public enum EventType { MouseDown, MouseUp, MouseDrag, KeyDown, ScrollWheel, Repaint, Layout, Used }
 
     public class Event
     {
@@ -26,7 +26,5 @@ namespace UnityEngine
 
         // Marks the event as taken: later controls in this pass see EventType.Used.
         public void Use() => type = EventType.Used;
-
-        public override string ToString() => $"Event:{type} mouse {mousePosition} button {button} key {keyCode} char {(int)character}";
     }
 }

@@ -13,19 +13,13 @@ namespace UnityEngine
         internal bool builtin;
         Material fontMaterial;
 
-        public Font() { }
         public Font(string name) { this.name = name; }
 
         public string[] fontNames { get; set; } = new string[0];
-        public int fontSize { get; internal set; } = 13;
-        public bool dynamic => true;
 
         // The font's texture material, made on first use.
-        public Material material
-        {
-            get => fontMaterial ?? (fontMaterial = new Material(Shader.Find("GUI/Text Shader")) { name = "Font Material", mainTexture = new Texture2D(1, 1) });
-            set => fontMaterial = value;
-        }
+        public Material material =>
+            fontMaterial ?? (fontMaterial = new Material(Shader.Find("GUI/Text Shader")) { name = "Font Material", mainTexture = new Texture2D(1, 1) });
 
         public bool HasCharacter(char c) => !builtin || c < '\u2E80';
 
@@ -36,8 +30,7 @@ namespace UnityEngine
         {
             var found = fontnames?.FirstOrDefault(n => InstalledFontNames.Contains(n));
             if (found == null) return null;
-            return new Font(found) { fontNames = fontnames.ToArray(), fontSize = size };
+            return new Font(found) { fontNames = fontnames.ToArray() };
         }
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size) => CreateDynamicFontFromOSFont(new[] { fontname }, size);
     }
 }

@@ -55,7 +55,7 @@ namespace UnityEngine
             var padding = skin.window.padding;
             var window = new WindowState { Rect = clientRect };
             int depth = GUIPasses.Depth;
-            GUIPasses.PushGroup(clientRect, Vector2.zero, id, false);
+            GUIPasses.PushGroup(clientRect, Vector2.zero, false);
             GUIPasses.Record("window", new Rect(0, 0, clientRect.width, clientRect.height), text);
             windows.Add(window);
             GUILayoutUtility.BeginRoot(id);

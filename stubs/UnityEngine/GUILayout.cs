@@ -286,7 +286,7 @@ namespace UnityEngine
                 scrollPosition = new Vector2(0, Mathf.Clamp(scrollPosition.y, 0, scroll.MaxScroll));
             }
             GUIPasses.Record("scrollview", scroll.Rect, "", scrollPosition.y.ToString("0.##", CultureInfo.InvariantCulture));
-            GUIPasses.PushGroup(scroll.Rect, scrollPosition, GUIPasses.WindowId, true);
+            GUIPasses.PushGroup(scroll.Rect, scrollPosition, true);
             return scrollPosition;
         }
 

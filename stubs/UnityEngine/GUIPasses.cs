@@ -24,18 +24,13 @@ namespace UnityEngine
         public bool Visible { get; internal set; }
         // A text field holding the keyboard focus.
         public bool Focused { get; internal set; }
-        // The GUI.Window id it was drawn in, -1 outside windows.
-        public int WindowId { get; internal set; }
-        // GUI.color when it was drawn.
-        public Color Color { get; internal set; }
         // Host-only: a slider's (leftValue, rightValue), so the host can drag it to a value; zero otherwise.
         public Vector2 Range { get; internal set; }
-        public override string ToString() => $"#{Index} {Kind} \"{Text}\"{(Value != null ? " = " + Value : "")} {Rect}";
     }
 
     public static class GUIPasses
     {
-        struct Group { public Vector2 Origin; public Rect Clip; public int WindowId; public bool Scroll; }
+        struct Group { public Vector2 Origin; public Rect Clip; public bool Scroll; }
 
         static readonly List<Event> queue = new List<Event>();
         static readonly List<Group> groups = new List<Group>();
@@ -75,7 +70,7 @@ namespace UnityEngine
             passMouse = e.mousePosition;
             GUIUtility.ResetIds();
             groups.Clear();
-            groups.Add(new Group { Origin = Vector2.zero, Clip = ScreenRect, WindowId = -1 });
+            groups.Add(new Group { Origin = Vector2.zero, Clip = ScreenRect });
             GUI.BeginPass();
             GUILayoutUtility.BeginRoot(int.MinValue);
             drawAll?.Invoke();
@@ -121,15 +116,14 @@ namespace UnityEngine
         static Rect ScreenRect => new Rect(0, 0, Screen.width, Screen.height);
         static Group Top => groups[groups.Count - 1];
         internal static int Depth => groups.Count;
-        internal static int WindowId => Top.WindowId;
         internal static Rect ToScreen(Rect local) => new Rect(local.x + Top.Origin.x, local.y + Top.Origin.y, local.width, local.height);
 
         // Enters a window or scroll view at a rect of the current group: inside, (0, 0) is the rect's
         // corner moved by -scroll, and clicks and drawing are clipped to the rect.
-        internal static void PushGroup(Rect local, Vector2 scroll, int windowId, bool isScroll)
+        internal static void PushGroup(Rect local, Vector2 scroll, bool isScroll)
         {
             var screen = ToScreen(local);
-            groups.Add(new Group { Origin = screen.position - scroll, Clip = Rect.Intersect(Top.Clip, screen), WindowId = windowId, Scroll = isScroll });
+            groups.Add(new Group { Origin = screen.position - scroll, Clip = Rect.Intersect(Top.Clip, screen), Scroll = isScroll });
             UpdateMouse();
         }
         internal static void PopTo(int depth)
@@ -151,7 +145,7 @@ namespace UnityEngine
             var record = new GUIRecord
             {
                 Index = records.Count + 1, Kind = kind, Text = text ?? "", Value = value, Rect = screen, Enabled = GUI.enabled,
-                Visible = screen.Overlaps(Top.Clip), Focused = focused, WindowId = Top.WindowId, Color = GUI.color
+                Visible = screen.Overlaps(Top.Clip), Focused = focused
             };
             records.Add(record);
             return record;

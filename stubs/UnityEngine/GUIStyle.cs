@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's GUIStyle, GUIStyleState and GUIContent: plain data for the IMGUI
 // stand-in. Text is measured by a fixed rule (no font metrics): see GUIStyle.CalcSize.
-using System;
 using System.Globalization;
 using System.Linq;
 
@@ -9,9 +8,7 @@ namespace UnityEngine
     public class GUIContent
     {
         public string text { get; set; } = "";
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text ?? ""; }
-        public override string ToString() => text;
     }
 
     public class GUIStyleState
@@ -71,6 +68,5 @@ namespace UnityEngine
             return new Vector2(longest * size * 0.55f + padding.horizontal, lines.Length * size * 1.3f + padding.vertical);
         }
 
-        public override string ToString() => name;
     }
 }

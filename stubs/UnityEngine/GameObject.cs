@@ -11,7 +11,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         bool active = true;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -19,15 +18,10 @@ namespace UnityEngine
             t.Attach(this);
             components.Add(t);
         }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var type in components) AddComponent(type);
-        }
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy
         {
@@ -38,7 +32,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public bool CompareTag(string other) => tag == other;
 
         // Activating runs Awake on behaviours that become active for the first time.
         public void SetActive(bool value)
@@ -99,13 +92,6 @@ namespace UnityEngine
             }
             return default;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            for (var t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
-            return found.ToArray();
-        }
 
         // Destroys the components (OnDestroy), then the children, then leaves the parent.
         internal override void OnDestroying()
@@ -117,7 +103,5 @@ namespace UnityEngine
             transform.MarkDestroyed();
             MarkDestroyed();
         }
-
-        protected override Object Clone() => throw new NotSupportedException("Instantiating GameObjects is not supported by this stand-in");
     }
 }

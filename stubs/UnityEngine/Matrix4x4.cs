@@ -5,9 +5,7 @@ namespace UnityEngine
 {
     public struct Matrix4x4
     {
-        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-
-        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
+        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23;
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -16,8 +14,7 @@ namespace UnityEngine
             {
                 m00 = r.x, m01 = u.x, m02 = f.x, m03 = pos.x,
                 m10 = r.y, m11 = u.y, m12 = f.y, m13 = pos.y,
-                m20 = r.z, m21 = u.z, m22 = f.z, m23 = pos.z,
-                m33 = 1
+                m20 = r.z, m21 = u.z, m22 = f.z, m23 = pos.z
             };
         }
 
@@ -25,7 +22,6 @@ namespace UnityEngine
             m00 * p.x + m01 * p.y + m02 * p.z + m03,
             m10 * p.x + m11 * p.y + m12 * p.z + m13,
             m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        public Vector3 MultiplyPoint(Vector3 p) => MultiplyPoint3x4(p);
         public Vector3 MultiplyVector(Vector3 v) => new Vector3(
             m00 * v.x + m01 * v.y + m02 * v.z,
             m10 * v.x + m11 * v.y + m12 * v.z,
@@ -43,8 +39,7 @@ namespace UnityEngine
                 {
                     m00 = c00 * id, m01 = c01 * id, m02 = c02 * id,
                     m10 = (m12 * m20 - m10 * m22) * id, m11 = (m00 * m22 - m02 * m20) * id, m12 = (m02 * m10 - m00 * m12) * id,
-                    m20 = (m10 * m21 - m11 * m20) * id, m21 = (m01 * m20 - m00 * m21) * id, m22 = (m00 * m11 - m01 * m10) * id,
-                    m33 = 1
+                    m20 = (m10 * m21 - m11 * m20) * id, m21 = (m01 * m20 - m00 * m21) * id, m22 = (m00 * m11 - m01 * m10) * id
                 };
                 Vector3 t = r.MultiplyVector(new Vector3(m03, m13, m23));
                 r.m03 = -t.x; r.m13 = -t.y; r.m23 = -t.z;
@@ -60,8 +55,7 @@ namespace UnityEngine
             {
                 m00 = c0.x, m01 = c1.x, m02 = c2.x, m03 = t.x,
                 m10 = c0.y, m11 = c1.y, m12 = c2.y, m13 = t.y,
-                m20 = c0.z, m21 = c1.z, m22 = c2.z, m23 = t.z,
-                m33 = 1
+                m20 = c0.z, m21 = c1.z, m22 = c2.z, m23 = t.z
             };
         }
     }

@@ -7,11 +7,7 @@ using System.Linq;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags
-    {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-    }
+    public enum HideFlags { HideAndDontSave = 61 }
 
     public class Object
     {
@@ -57,7 +53,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             obj.OnDestroying();
         }
-        public static void DestroyImmediate(Object obj) => Destroy(obj);
 
         internal virtual void OnDestroying() => MarkDestroyed();
         internal void MarkDestroyed() { destroyed = true; Live.Remove(this); }
@@ -65,13 +60,9 @@ namespace UnityEngine
         // Live components of type T on active GameObjects.
         public static T[] FindObjectsOfType<T>() where T : Object =>
             Live.OfType<T>().Where(o => o is Component c ? c.gameObject.activeInHierarchy : !(o is GameObject g) || g.activeInHierarchy).ToArray();
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject, new() => new T();
-    }
+    public class ScriptableObject : Object { }
 
     public static class Resources
     {
@@ -89,6 +80,5 @@ namespace UnityEngine
             builtins[path] = f;
             return f as T;
         }
-        internal static void Clear() => builtins.Clear();
     }
 }

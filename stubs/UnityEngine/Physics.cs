@@ -20,8 +20,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        // World axis-aligned box.
-        public abstract Bounds bounds { get; }
 
         // Tests this collider alone (ignores layers and triggers); false when disabled or inactive.
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -39,7 +37,8 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
 
-        public override Bounds bounds => Bounds.Transformed(new Bounds(center, size), transform.localToWorldMatrix);
+        // World axis-aligned box.
+        public Bounds bounds => Bounds.Transformed(new Bounds(center, size), transform.localToWorldMatrix);
 
         // Slab test in the box's local space; the line parameter is the same in both spaces.
         internal override bool Cast(Ray ray, float maxDistance, out RaycastHit hit)
@@ -80,7 +79,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
         // Whether UseGlobal queries hit triggers (engine default true).
         public static bool queriesHitTriggers { get; set; } = true;
 
@@ -106,19 +104,10 @@ namespace UnityEngine
                 if (!any || h.distance < hitInfo.distance) { hitInfo = h; any = true; }
             return any;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
 
         // All hits, in no particular order.
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
             Hits(origin, direction, maxDistance, layerMask, queryTriggerInteraction).ToArray();
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
     }
 }

@@ -5,8 +5,8 @@
 // each character advances 0.5 em (wide ones - U+2E80 and up, symbol/dingbat emoji U+2600..U+27BF, and
 // surrogate pairs counted once - advance 1 em; '\r', zero-width joiner and variation selectors advance 0);
 // lines split at '\n' and each is em high; size = (widest line, lines * em * lineSpacing, 0); the anchor
-// places the box around the origin (UpperLeft: x 0..w, y -h..0; MiddleCenter: centred on 0; LowerRight:
-// x -w..0, y 0..h; and so on). Empty or whitespace-only text has zero-size bounds at the origin.
+// places the box around the origin (UpperLeft: x 0..w, y -h..0; UpperCenter: x centred, y -h..0;
+// MiddleCenter: centred on 0). Empty or whitespace-only text has zero-size bounds at the origin.
 using System.Linq;
 
 namespace UnityEngine
@@ -15,29 +15,11 @@ namespace UnityEngine
     {
         Material[] materials = new Material[0];
         MaterialPropertyBlock block;
-        bool instanced;
 
         public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get => materials.Length > 0 ? materials[0] : null; set { materials = new[] { value }; instanced = false; } }
-        public Material[] sharedMaterials { get => (Material[])materials.Clone(); set { materials = value == null ? new Material[0] : (Material[])value.Clone(); instanced = false; } }
-        // The renderer's own copy of its first material, made on first use.
-        public Material material
-        {
-            get
-            {
-                if (!instanced)
-                {
-                    var source = sharedMaterial;
-                    var copy = source != null ? new Material(source) { name = source.name + " (Instance)" } : new Material(Shader.Find("Standard"));
-                    if (materials.Length == 0) materials = new[] { copy }; else materials[0] = copy;
-                    instanced = true;
-                }
-                return materials[0];
-            }
-            set => sharedMaterial = value;
-        }
+        public Material sharedMaterial { get => materials.Length > 0 ? materials[0] : null; set => materials = new[] { value }; }
 
-        public virtual Bounds localBounds { get; set; }
+        public virtual Bounds localBounds { get; }
         // The world axis-aligned box around localBounds.
         public Bounds bounds => Bounds.Transformed(localBounds, transform.localToWorldMatrix);
 
@@ -51,23 +33,19 @@ namespace UnityEngine
         {
             if (block != null) block.CopyTo(dest); else dest.Clear();
         }
-        public bool HasPropertyBlock() => block != null && !block.isEmpty;
     }
 
     public class MeshRenderer : Renderer
     {
-        Bounds? explicitBounds;
         public override Bounds localBounds
         {
             get
             {
-                if (explicitBounds.HasValue) return explicitBounds.Value;
                 var text = GetComponent<TextMesh>();
                 if (text != null) return text.LocalBounds();
                 var filter = GetComponent<MeshFilter>();
                 return filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : default;
             }
-            set => explicitBounds = value;
         }
     }
 
@@ -80,10 +58,7 @@ namespace UnityEngine
         public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
         public TextAlignment alignment { get; set; } = TextAlignment.Left;
         public Font font { get; set; }
-        public float lineSpacing { get; set; } = 1f;
-        public bool richText { get; set; } = true;
-        public float offsetZ { get; set; }
-        public float tabSize { get; set; } = 4f;
+        public float lineSpacing { get; } = 1f;
 
         internal Bounds LocalBounds()
         {

@@ -4,16 +4,15 @@ using System;
 namespace UnityEngine
 {
     public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Clamp }
+    public enum FilterMode { Bilinear }
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public int width { get; set; }
+        public int height { get; set; }
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public virtual bool isReadable => false;
     }
 
     public class Texture2D : Texture
@@ -31,9 +30,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; }
-        public override int width { get => base.width; set => throw new NotSupportedException("Texture2D size is fixed"); }
-        public override int height { get => base.height; set => throw new NotSupportedException("Texture2D size is fixed"); }
-        public override bool isReadable => readable;
 
         // A shared 4x4 white texture.
         public static Texture2D whiteTexture
@@ -47,13 +43,6 @@ namespace UnityEngine
                 }
                 return white;
             }
-        }
-
-        protected override Object Clone()
-        {
-            var t = (Texture2D)base.Clone();
-            t.pixels = (Color32[])pixels.Clone();
-            return t;
         }
 
         void CheckReadable()
@@ -75,22 +64,6 @@ namespace UnityEngine
             CheckReadable(); CheckLength(colors.Length);
             for (int i = 0; i < colors.Length; i++) pixels[i] = colors[i];
         }
-        public void SetPixel(int x, int y, Color color)
-        {
-            CheckReadable();
-            if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
-        }
-        // Out-of-range coordinates are clamped (or wrapped when wrapMode is Repeat).
-        public Color GetPixel(int x, int y)
-        {
-            CheckReadable();
-            if (width == 0 || height == 0) return Color.clear;
-            return pixels[Coord(y, height) * width + Coord(x, width)];
-        }
-        int Coord(int v, int size) =>
-            wrapMode == TextureWrapMode.Repeat ? ((v % size) + size) % size : Math.Max(0, Math.Min(size - 1, v));
-
-        public Color[] GetPixels() => GetPixels(0, 0, width, height);
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             CheckReadable();
@@ -102,7 +75,6 @@ namespace UnityEngine
                     result[j * blockWidth + i] = pixels[(y + j) * width + x + i];
             return result;
         }
-        public Color32[] GetPixels32() { CheckReadable(); return (Color32[])pixels.Clone(); }
 
         // Raw bytes in the texture's format (RGBA32 / ARGB32: 4 bytes a pixel, RGB24: 3).
         public void LoadRawTextureData(byte[] data)

@@ -41,8 +41,6 @@ public class Inventory
 
 public class ItemDrop : MonoBehaviour
 {
-    public ItemData m_itemData = new ItemData();
-
     public class ItemData
     {
         public SharedData m_shared = new SharedData();

@@ -10,7 +10,6 @@ public class Player : MonoBehaviour
     private static bool s_spawningLocal;
 
     private long m_playerID;
-    public GameObject m_hovering;
     public string m_hoverText = "";
     public int m_selectedSlot; // hotbar slot 1..8 last chosen, 0 = none
 
@@ -39,7 +38,6 @@ public class Player : MonoBehaviour
     }
 
     public long GetPlayerID() => m_playerID;
-    public GameObject GetHoverObject() => m_hovering;
 
     // The game's own input checks, shared by Player and PlayerController.
     internal static bool UiHasInput() =>
@@ -63,14 +61,12 @@ public class Player : MonoBehaviour
     // The first collider hit within 5 m of the camera (Ignore Raycast layer excluded) decides the hover.
     private void FindHoverObject()
     {
-        m_hovering = null;
         m_hoverText = "";
         if (GameCamera.instance == null) return;
         Transform eye = GameCamera.instance.transform;
         if (!Physics.Raycast(eye.position, eye.forward, out RaycastHit hit, 5f, ~(1 << 2)) || hit.collider == null) return;
         Container container = hit.collider.GetComponentInParent<Container>();
         if (container == null) return;
-        m_hovering = container.gameObject;
         m_hoverText = container.GetHoverText();
     }
 }

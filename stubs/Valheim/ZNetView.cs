@@ -17,7 +17,6 @@ public class ZDO
     public long GetLong(string name, long defaultValue = 0L) => m_longs.TryGetValue(name, out long value) ? value : defaultValue;
     public void Set(string name, long value) => m_longs[name] = value;
 
-    public long GetOwner() => m_owner;
     public void SetOwner(long uid) => m_owner = uid;
     public bool IsOwner() => m_owner != 0L && m_owner == LocalSessionId;
 }
