@@ -115,6 +115,15 @@ public class VisualTests
     }
 
     [Fact]
+    public void DestroyingTheVisualRemovesItsLabelsAndTint()
+    {
+        using var s = Showing(Ore);
+        Object.Destroy(s.World.Chest.GetComponent<Visual>());
+        Assert.Null(Root(s.World.Chest));
+        Assert.Equal(Color.white, Tint(s.World.Chest));
+    }
+
+    [Fact]
     public void SearchMatchesAreMarkedAndTheMarkClears()
     {
         using var s = Showing(Ore);
