@@ -79,7 +79,7 @@ public class BranchTests
     {
         using var s = Editing();
         Rect window = C.EditorRect;
-        float x = window.center.x, y = window.yMax - 18f;
+        float x = Mathf.Round(window.center.x), y = Mathf.Round(window.yMax - 18f);
         s.Run($"down {x} {y}"); s.Run($"drag {x} {y + 100f}"); s.Run($"up {x} {y + 100f}");
         Assert.Equal(680f, C.EditorRect.height);
         Assert.Equal(680f, Plugin.EditorHeight.Value);
@@ -92,7 +92,8 @@ public class BranchTests
         using var s = Start();
         s.Run("press LeftAlt+F");
         Rect window = C.SearchRect;
-        float x = window.x + 200f, y = window.y + 10f;
+        // Whole pixels, so the typed coordinates read the same in any culture.
+        float x = Mathf.Round(window.x + 200f), y = Mathf.Round(window.y + 10f);
         s.Run($"down {x} {y}"); s.Run($"drag {x + 192f} {y + 108f}"); s.Run($"up {x + 192f} {y + 108f}");
         Assert.Equal(window.x + 192f, C.SearchRect.x);
         Assert.Equal(C.SearchRect.x / 1920f, Plugin.SearchWindowX.Value, 3);
