@@ -54,25 +54,13 @@ namespace ContainerCustomizer
             else if (style.Faces)
             {
                 Vector3 c = bounds.center, s = bounds.size;
-                BuildFace(style, surface, new Vector3(c.x, c.y, bounds.max.z), Quaternion.identity, s.x, s.y, false);
-                BuildFace(style, surface, new Vector3(c.x, c.y, bounds.min.z), Quaternion.Euler(0f, 180f, 0f), s.x, s.y, false);
-                BuildFace(style, surface, new Vector3(bounds.max.x, c.y, c.z), Quaternion.Euler(0f, 90f, 0f), s.z, s.y, true);
-                BuildFace(style, surface, new Vector3(bounds.min.x, c.y, c.z), Quaternion.Euler(0f, -90f, 0f), s.z, s.y, true);
+                BuildFace(style, surface, "Side", new Vector3(c.x, c.y, bounds.max.z), Quaternion.identity, s.x, s.y);
+                BuildFace(style, surface, "Side", new Vector3(c.x, c.y, bounds.min.z), Quaternion.Euler(0f, 180f, 0f), s.x, s.y);
+                BuildFace(style, surface, "End", new Vector3(bounds.max.x, c.y, c.z), Quaternion.Euler(0f, 90f, 0f), s.z, s.y);
+                BuildFace(style, surface, "End", new Vector3(bounds.min.x, c.y, c.z), Quaternion.Euler(0f, -90f, 0f), s.z, s.y);
             }
             if (style.Lid)
-            {
-                Transform face = Make("Lid", _root.transform);
-                face.localPosition = new Vector3(bounds.center.x, bounds.max.y, bounds.center.z);
-                face.localRotation = Quaternion.Euler(-90f, 0f, 0f);
-                float width = bounds.size.x * 0.8f, height = bounds.size.z * 0.7f;
-                Plate(style, face, width, height);
-                TextMesh text = Name(style, face);
-                Transform icon = Icon(style, face, IconHeight * style.IconScale);
-                // The lid fits an icon with the name under it; a lid with no icon stacks the name alone.
-                if (icon != null) face.gameObject.AddComponent<ScaledPlaneLabel>().Initialize(text, icon, width, height);
-                else face.gameObject.AddComponent<ChestLabel>().Initialize(text, null, width, height, false);
-                face.gameObject.AddComponent<ChestSurfaceLabel>().Initialize(_anchor, surface, true, true);
-            }
+                BuildFace(style, surface, "Lid", new Vector3(bounds.center.x, bounds.max.y, bounds.center.z), Quaternion.Euler(-90f, 0f, 0f), bounds.size.x, bounds.size.z);
             Update();
         }
 
@@ -117,22 +105,23 @@ namespace ContainerCustomizer
             _root = _highlight = null; _ring = null; _curved = null; _built = null;
         }
 
-        /// <summary>One side of a chest: plate, name and icon laid out on the face, then pushed out
-        /// onto the chest's surface. Ends get the end-face layout, long sides the stacked one.</summary>
-        private void BuildFace(Style style, ChestSurface surface, Vector3 position, Quaternion rotation, float faceWidth, float faceHeight, bool end)
+        /// <summary>One face of a chest or the lid: plate, name and icon laid out on the face, then
+        /// pushed out onto the container's surface. Ends get the end-face layout, long sides the
+        /// stacked one, and the lid fits an icon with the name under it.</summary>
+        private void BuildFace(Style style, ChestSurface surface, string kind, Vector3 position, Quaternion rotation, float faceWidth, float faceHeight)
         {
-            Transform face = Make(end ? "End" : "Side", _root.transform);
+            Transform face = Make(kind, _root.transform);
             face.localPosition = position; face.localRotation = rotation;
             float width = faceWidth * 0.8f, height = faceHeight * 0.7f;
+            bool lid = kind == "Lid";
             Plate(style, face, width, height);
             TextMesh text = Name(style, face);
-            if (end)
-            {
-                Transform icon = Icon(style, face, EndIconHeight * style.IconScale);
-                face.gameObject.AddComponent<ChestEndLabel>().Initialize(text, icon, width, height, 0.002f, style.IconScale);
-            }
-            else face.gameObject.AddComponent<ChestLabel>().Initialize(text, Icon(style, face, IconHeight * style.IconScale), width, height, false);
-            face.gameObject.AddComponent<ChestSurfaceLabel>().Initialize(_anchor, surface, false);
+            Transform icon = Icon(style, face, (kind == "End" ? EndIconHeight : IconHeight) * style.IconScale);
+            if (kind == "End") face.gameObject.AddComponent<ChestEndLabel>().Initialize(text, icon, width, height, 0.002f, style.IconScale);
+            else if (lid && icon != null) face.gameObject.AddComponent<ScaledPlaneLabel>().Initialize(text, icon, width, height);
+            // A side, or a lid with no icon, stacks what it has as one block.
+            else face.gameObject.AddComponent<ChestLabel>().Initialize(text, icon, width, height, false);
+            face.gameObject.AddComponent<ChestSurfaceLabel>().Initialize(_anchor, surface, lid, lid);
         }
 
         /// <summary>The barrel's ring: one glyph object a character, the icon and plate bent onto the
