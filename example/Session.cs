@@ -23,7 +23,7 @@ down X Y | drag X Y | up X Y   mouse events at screen coordinates (y down)
 wheel DELTA               turn the mouse wheel (0.1 = one notch towards the screen)
 walk forward|back|left|right [FRAMES]   hotbar N
 chat|console|menu|inventory|textinput open|close
-language English|French|Chinese   frames N
+language English|French|Russian|Chinese   frames N
 hover (runs a frame) | status | labels | config | log | help | quit";
 
     public World World { get; }

@@ -78,6 +78,8 @@ public class World : IDisposable
             "piece_sign", "Sign" }),
         ("French", new[] { "item_wood", "Bois", "item_ironore", "Minerai de fer", "item_copperore", "Minerai de cuivre",
             "item_iron", "Fer", "item_resin", "Résine", "piece_chest_wood", "Coffre", "piece_barrel", "Tonneau" }),
+        ("Russian", new[] { "item_wood", "Древесина", "item_ironore", "Железная руда", "item_copperore", "Медная руда",
+            "item_iron", "Железо", "item_resin", "Смола", "piece_chest_wood", "Сундук", "piece_barrel", "Бочка" }),
         ("Chinese", new[] { "item_wood", "木头", "item_ironore", "铁矿石", "item_copperore", "铜矿石", "item_iron", "铁",
             "item_resin", "树脂", "piece_chest_wood", "箱子", "piece_barrel", "木桶" }),
     };

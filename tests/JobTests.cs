@@ -123,17 +123,18 @@ public class JobTests
     }
 
     [Fact]
-    public void TheUiFollowsTheGameLanguageWithEnglishAndOverrideFiles()
+    public void TheUiFollowsTheGameLanguageFromTheBuiltInTables()
     {
         using var s = Start();
+        // No override file beside the DLL: the embedded tables speak.
+        Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(typeof(Plugin).Assembly.Location), "Translations", "ContainerCustomizer", "French.json")));
         s.Run("language French");
-        // The example's French override names the editor; strings it lacks stay English.
         Assert.Contains("<color=yellow>[Alt gauche + L]</color> Modifier", s.Run("aim chest"));
         s.Run("press LeftAlt+L");
         string screen = s.Run("screen");
         Assert.Contains("\"Modifier · Coffre\"", screen);
-        Assert.Contains("\"Preview\"", screen);
+        Assert.Contains("\"Aperçu\"", screen);
         s.Run("press Escape");
-        Assert.Contains("UI font Noto Sans CJK SC", s.Run("language Chinese"));
+        Assert.Contains("ui.edit = 编辑, ui.save = 保存; UI font Noto Sans CJK SC", s.Run("language Chinese"));
     }
 }

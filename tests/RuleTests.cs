@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.Json;
 using BepInEx.Configuration;
 using ContainerCustomizer;
 using UnityEngine;
@@ -74,10 +75,11 @@ public class RuleTests
     public void TranslationsFallBackToEnglishAndOverrideFiles()
     {
         string folder = Directory.CreateTempSubdirectory().FullName;
+        Func<string, Stream> embedded = language => typeof(Plugin).Assembly.GetManifestResourceStream("ContainerCustomizer.Translations." + language + ".json");
         File.WriteAllText(Path.Combine(folder, "French.json"), "{\"ui.save\": \"Enregistrer\", \"ui.close\": \" \", \"icon.🪵\": \"Bois\"}");
         // A partial English override keeps the embedded entries it does not name.
         File.WriteAllText(Path.Combine(folder, "English.json"), "{\"cc_ui_save\": \"Store\", \"ui.edit\": \"\"}");
-        var store = new TranslationStore(folder, language => typeof(Plugin).Assembly.GetManifestResourceStream("ContainerCustomizer.Translations." + language + ".json"));
+        var store = new TranslationStore(folder, embedded);
         Assert.Equal("Enregistrer", store.Get("fr", "ui.save"));
         Assert.Equal("Bois", store.Get("French", "icon.🪵"));
         Assert.Equal("Close", store.Get("French", "ui.close"));    // blank: English
@@ -90,10 +92,17 @@ public class RuleTests
         Assert.Equal("Chinese", TranslationStore.LanguageName("zh-CN"));
         Assert.Equal("English", TranslationStore.LanguageName("../evil"));
         // Every key the code reads is in the embedded English, icon names included.
-        var english = new TranslationStore(Path.Combine(folder, "none"), language => typeof(Plugin).Assembly.GetManifestResourceStream("ContainerCustomizer.Translations." + language + ".json"));
+        var english = new TranslationStore(Path.Combine(folder, "none"), embedded);
         foreach (string icon in IconAtlas.Emoji)
             Assert.Equal(IconAtlas.EmojiNamesEn[Array.IndexOf(IconAtlas.Emoji, icon)], english.Get("English", "icon." + icon));
         Assert.Equal("Left Alt", english.Get("English", "ui.key_leftalt"));
+        // The built-in French, Russian and Chinese tables give every English key a value of their own.
+        var keys = JsonSerializer.Deserialize<Dictionary<string, string>>(embedded("English")).Keys;
+        foreach (string language in new[] { "French", "Russian", "Chinese" })
+        {
+            var table = JsonSerializer.Deserialize<Dictionary<string, string>>(embedded(language));
+            Assert.All(keys, key => Assert.False(string.IsNullOrWhiteSpace(table.GetValueOrDefault(key)), language + " lacks " + key));
+        }
     }
 
     [Fact]
@@ -103,6 +112,8 @@ public class RuleTests
         Assert.Contains(arrow, IconSearch.Select("all", "all", "arr fer", false, new HashSet<string>(), false, ""));
         Assert.DoesNotContain(Array.IndexOf(IconAtlas.Emoji, "v:arrwood"), IconSearch.Select("all", "all", "arr fer", false, new HashSet<string>(), false, ""));
         Assert.Equal("peau d ours", IconSearch.Normalize("Peau d’ours"));
+        // The Russian and Chinese names are searched whatever the game's language.
+        Assert.Contains(Array.IndexOf(IconAtlas.Emoji, "v:iron"), IconSearch.Select("all", "all", "железо 铁", false, new HashSet<string>(), false, ""));
         Assert.Equal(IconAtlas.Emoji.Length, IconSearch.Select("all", "all", "  ", false, new HashSet<string>(), false, "").Count());
         Assert.All(IconSearch.Select("food", "all", "", false, new HashSet<string>(), false, ""), i => Assert.Equal("food", IconAtlas.EmojiGroups[i]));
         Assert.Equal(new[] { 1 }, IconSearch.Select("all", "all", "", true, new HashSet<string> { "🪨" }, false, ""));
