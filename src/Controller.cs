@@ -304,7 +304,7 @@ internal sealed class Controller : MonoBehaviour
     }
 
     internal string MatchName(Container container) => _matchNames.TryGetValue(container, out string name) ? name : "";
-    internal IEnumerable<ContainerHandle> Results => _nearby.Where(h => _matches.Contains(h.Container)).OrderBy(h => Vector3.Distance(Player.m_localPlayer.transform.position, h.Container.transform.position));
+    internal IEnumerable<ContainerHandle> Results => _nearby.Where(h => h.Container != null && _matches.Contains(h.Container)).OrderBy(h => Vector3.Distance(Player.m_localPlayer.transform.position, h.Container.transform.position));
 
     private void OnGUI()
     {

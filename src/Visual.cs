@@ -100,6 +100,9 @@ namespace ContainerCustomizer
         {
             foreach (Renderer renderer in _tinted) if (renderer != null) renderer.SetPropertyBlock(null);
             _tinted.Clear();
+            // Destroy takes effect at the end of the frame, so the old labels are hidden first and a
+            // rebuild in this frame does not measure them as part of the container.
+            if (_root != null) _root.SetActive(false);
             foreach (Object made in _made) if (made != null) Destroy(made);
             _made.Clear();
             _root = _highlight = null; _ring = null; _curved = null; _built = null;

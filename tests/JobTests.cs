@@ -103,6 +103,9 @@ public class JobTests
         s.Run("walk right 10");
         // Nearest first; the far chest is outside the 50 m radius.
         Assert.Contains("within 50 m: 2 result(s)\n  Iron ore in Barrel (barrel) at 1.53 m\n  Iron in Chest (other) at 2.3 m", s.Run("status").Replace("\r", ""));
+        // A matched container destroyed before the next refresh leaves the results at once.
+        Object.Destroy(s.World.Barrel.gameObject);
+        Assert.Equal("Iron", Controller.Active.MatchName(Assert.Single(Controller.Active.Results).Container));
         Assert.StartsWith("windows: search;", s.Run("press LeftAlt+F"));
         Assert.StartsWith("windows: none", s.Run("press LeftAlt+F"));
     }
