@@ -39,19 +39,19 @@ namespace ContainerCustomizer
                 float width = Mathf.Min(370f, Screen.width - 32f);
                 GUI.Box(KeepOnScreen(controller.SearchRect, width, height),
                     Strings.Get("search") + "\n" + Strings.Get("query") + ": " + controller.Query +
-                    "\n" + Strings.Get("nearby") + ": " + controller.Results.Count().ToString() + "\n" +
+                    "\n" + Strings.Get("nearby") + ": " + controller.Results.Count() + "\n" +
                     string.Join("\n", controller.Results.Take(4).Select(h => controller.MatchName(h.Container) + " (" +
                         Vector3.Distance(Player.m_localPlayer.transform.position, h.Container.transform.position).ToString("0") + " m)")) +
                     "\n" + string.Format(Strings.Get("return_search"), ShortcutInput.Describe(Plugin.SearchKey.Value)));
             }
             else if (controller.SearchOpen)
             {
-                float height = Mathf.Min(460f, Screen.width - 32f);
-                float width = Mathf.Min(420f, Screen.height - 56f);
+                float width = Mathf.Min(460f, Screen.width - 32f);
+                float height = Mathf.Min(420f, Screen.height - 56f);
                 if (controller.SearchRect.width <= 0f)
                     controller.SearchRect = new Rect(Screen.width * Mathf.Clamp01(Plugin.SearchWindowX.Value),
-                        Screen.height * Mathf.Clamp01(Plugin.SearchWindowY.Value), height, width);
-                controller.SearchRect = KeepOnScreen(controller.SearchRect, height, width);
+                        Screen.height * Mathf.Clamp01(Plugin.SearchWindowY.Value), width, height);
+                controller.SearchRect = KeepOnScreen(controller.SearchRect, width, height);
                 // A click outside the search window switches to the compact navigation box, and
                 // that click is not passed on to the window.
                 if (Event.current.type == EventType.MouseDown && !controller.SearchRect.Contains(Event.current.mousePosition))
@@ -279,11 +279,11 @@ namespace ContainerCustomizer
             GUILayout.Space(8f);
             c.EditorScroll = GUILayout.BeginScrollView(c.EditorScroll);
             GUILayout.Label(Strings.Get("edit"));
-            GUILayout.Label(Strings.Get("name") + " (64)");
-            { string updated = GUILayout.TextField(s.Name, 64);
+            GUILayout.Label(Strings.Get("name") + " (" + StyleCodec.MaxName + ")");
+            { string updated = GUILayout.TextField(s.Name, StyleCodec.MaxName);
               // The name is cut to 64 characters even if the draft already held a longer one,
               // because the TextField limit only applies to typing.
-              s.Name = updated.Length > 64 ? updated.Substring(0, 64) : updated; }
+              s.Name = updated.Length > StyleCodec.MaxName ? updated.Substring(0, StyleCodec.MaxName) : updated; }
             GUILayout.BeginHorizontal(); s.Faces = GUILayout.Toggle(s.Faces, Strings.Get("face"));
             s.Lid = GUILayout.Toggle(s.Lid, Strings.Get("lid")); GUILayout.EndHorizontal();
             GUILayout.Space(10f);
@@ -386,7 +386,7 @@ namespace ContainerCustomizer
                 string channel = c.ColorTarget == 0 ? Strings.Get("wood") : c.ColorTarget == 1 ? Strings.Get("text") : Strings.Get("icon_color");
                 color = ColorPicker(channel, color);
             }
-            // The picked colour is written back to the same target it was read from on line 303.
+            // The picked colour is written back to the same target it was read from.
             if (c.ColorTarget == 0) style.Wood = color; else if (c.ColorTarget == 1) style.Text = color; else style.IconColor = color;
         }
 
@@ -459,7 +459,7 @@ namespace ContainerCustomizer
             {
                 string icon = icons[matchIndex];
                 // Rows are opened when count is a multiple of perRow before the increment and
-                // closed after it, and line 412 closes a last partial row.
+                // closed after it, and the check after the loop closes a last partial row.
                 if (count++ % perRow == 0) GUILayout.BeginHorizontal();
                 GUILayout.BeginVertical(GUILayout.Width(cell - 12f));
                 IconMode iconMode = style.IconMode == IconMode.EmojiMonochrome ? IconMode.EmojiMonochrome : IconMode.EmojiOriginal;
@@ -480,13 +480,12 @@ namespace ContainerCustomizer
                     GUI.color = old;
                 }
                 else GUILayout.Label(icon);
-                string glyph = IconAtlas.Emoji[matchIndex];
-                GUILayout.Label(Translations.Get("icon." + IconAtlas.Emoji[matchIndex]), iconName, GUILayout.Width(cell - 12f), GUILayout.Height(42f));
-                if (GUILayout.Button(favorites.Contains(glyph) ? "★" : "☆", GUILayout.Width(cell - 12f), GUILayout.Height(24f)))
+                GUILayout.Label(Translations.Get("icon." + icon), iconName, GUILayout.Width(cell - 12f), GUILayout.Height(42f));
+                if (GUILayout.Button(favorites.Contains(icon) ? "★" : "☆", GUILayout.Width(cell - 12f), GUILayout.Height(24f)))
                 {
-                    // Add returns false when the glyph is already a favourite, so a second press
+                    // Add returns false when the icon is already a favourite, so a second press
                     // removes it.
-                    if (!favorites.Add(glyph)) favorites.Remove(glyph);
+                    if (!favorites.Add(icon)) favorites.Remove(icon);
                     Plugin.Favorites.Value = string.Join(",", favorites.ToArray());
                 }
                 GUILayout.EndVertical();
