@@ -97,7 +97,7 @@ internal sealed class ContainerHandle
     /// A missing or undecodable stored style yields a default Style instead of failing, so callers
     /// always get a non-null value.
     /// </summary>
-    internal Style Read() => StyleCodec.TryDecode(Zdo.GetString("ellavex_cc_style_v1", ""), out Style style) ? style : new Style();
+    internal Style Read() => StyleCodec.TryDecode(Zdo.GetString(StyleCodec.ZdoKey, ""), out Style style) ? style : new Style();
 
     /// <summary>Authorize by the stored access-control owner, falling back to the piece creator.</summary>
     internal bool CanEdit()
@@ -125,7 +125,7 @@ internal sealed class ContainerHandle
             if (!View.IsOwner()) return false;
             // The key carries a version suffix; changing it makes every existing stored style
             // unreadable.
-            Zdo.Set("ellavex_cc_style_v1", StyleCodec.Encode(style));
+            Zdo.Set(StyleCodec.ZdoKey, StyleCodec.Encode(style));
             return true;
         }
         catch (System.Exception ex) { Plugin.Warn("Style save failed: " + ex); return false; }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Json;
@@ -25,7 +26,7 @@ namespace ContainerCustomizer
         /// Colours other than wood, both scales, the icon mode and the face and lid flags are
         /// ignored by this test.
         /// </summary>
-        internal bool IsEmpty { get { return Name.Length == 0 && Icon.Length == 0 && Background == 0 && Wood.r == 255 && Wood.g == 255 && Wood.b == 255; } }
+        internal bool IsEmpty { get { return Name.Length == 0 && Icon.Length == 0 && Background == BackgroundMode.Transparent && Wood.r == 255 && Wood.g == 255 && Wood.b == 255; } }
     }
 
     internal static class StyleCodec
@@ -124,7 +125,7 @@ namespace ContainerCustomizer
     {
         private readonly string _directory;
         private readonly Func<string, Stream> _embedded;
-        private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>> _loaded = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>>(System.StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, Dictionary<string, string>> _loaded = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
 
         internal TranslationStore(string directory, Func<string, Stream> embedded)
         {
@@ -148,27 +149,27 @@ namespace ContainerCustomizer
             }
         }
 
-        private static System.Collections.Generic.Dictionary<string, string> Read(Stream stream)
+        private static Dictionary<string, string> Read(Stream stream)
         {
-            if (stream == null) return new System.Collections.Generic.Dictionary<string, string>();
+            if (stream == null) return new Dictionary<string, string>();
             using (stream)
             {
-                var serializer = new DataContractJsonSerializer(typeof(System.Collections.Generic.Dictionary<string, string>),
+                var serializer = new DataContractJsonSerializer(typeof(Dictionary<string, string>),
                     new DataContractJsonSerializerSettings { UseSimpleDictionaryFormat = true });
-                var dictionary = serializer.ReadObject(stream) as System.Collections.Generic.Dictionary<string, string>;
-                var result = new System.Collections.Generic.Dictionary<string, string>();
+                var dictionary = serializer.ReadObject(stream) as Dictionary<string, string>;
+                var result = new Dictionary<string, string>();
                 if (dictionary != null) foreach (var pair in dictionary)
                     result[pair.Key.StartsWith("cc_", StringComparison.Ordinal) ? pair.Key : Token(pair.Key)] = pair.Value;
                 return result;
             }
         }
 
-        private System.Collections.Generic.Dictionary<string, string> Load(string language)
+        private Dictionary<string, string> Load(string language)
         {
             language = LanguageName(language);
-            System.Collections.Generic.Dictionary<string, string> selected;
+            Dictionary<string, string> selected;
             if (_loaded.TryGetValue(language, out selected)) return selected;
-            var result = new System.Collections.Generic.Dictionary<string, string>();
+            var result = new Dictionary<string, string>();
             try
             {
                 var file = Path.Combine(_directory, language + ".json");
@@ -205,7 +206,7 @@ namespace ContainerCustomizer
             return builder.ToString();
         }
 
-        private static bool Lookup(System.Collections.Generic.Dictionary<string, string> values, string key, out string value)
+        private static bool Lookup(Dictionary<string, string> values, string key, out string value)
         {
             return values.TryGetValue(Token(key), out value) || values.TryGetValue(key, out value);
         }
