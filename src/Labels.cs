@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using BepInEx.Configuration;
 using UnityEngine;
 
 namespace ContainerCustomizer
@@ -63,15 +66,15 @@ namespace ContainerCustomizer
         private static readonly KeyCode[] ModifierKeys = { KeyCode.LeftAlt, KeyCode.RightAlt, KeyCode.LeftControl,
             KeyCode.RightControl, KeyCode.LeftShift, KeyCode.RightShift, KeyCode.LeftWindows, KeyCode.RightWindows,
             KeyCode.LeftApple, KeyCode.RightApple };
-        private static System.Type _keyboardType;
+        private static Type _keyboardType;
         private static bool _resolved;
-        private static System.Reflection.PropertyInfo _current;
-        private static readonly System.Collections.Generic.Dictionary<KeyCode, System.Reflection.PropertyInfo> Controls = new();
-        private static readonly System.Collections.Generic.Dictionary<KeyCode, ShortcutEdge> Edges = new();
-        private static readonly System.Collections.Generic.Dictionary<KeyCode, bool> NativeHeld = new();
-        private static readonly System.Collections.Generic.Dictionary<KeyCode, bool> NativeDown = new();
+        private static PropertyInfo _current;
+        private static readonly Dictionary<KeyCode, PropertyInfo> Controls = new();
+        private static readonly Dictionary<KeyCode, ShortcutEdge> Edges = new();
+        private static readonly Dictionary<KeyCode, bool> NativeHeld = new();
+        private static readonly Dictionary<KeyCode, bool> NativeDown = new();
 
-        internal static void BeginFrame(params BepInEx.Configuration.KeyboardShortcut[] shortcuts)
+        internal static void BeginFrame(params KeyboardShortcut[] shortcuts)
         {
             NativeHeld.Clear(); NativeDown.Clear();
             // When the native read is unavailable the tables stay empty, and IsDown falls back to
@@ -90,7 +93,7 @@ namespace ContainerCustomizer
             }
         }
 
-        internal static bool Matches(BepInEx.Configuration.KeyboardShortcut shortcut, Func<KeyCode, bool> down, Func<KeyCode, bool> held)
+        internal static bool Matches(KeyboardShortcut shortcut, Func<KeyCode, bool> down, Func<KeyCode, bool> held)
         {
             if (shortcut.MainKey == KeyCode.None || !down(shortcut.MainKey)) return false;
             var modifiers = shortcut.Modifiers.ToArray();
@@ -109,7 +112,7 @@ namespace ContainerCustomizer
                 (a == KeyCode.RightApple || a == KeyCode.RightWindows) && (b == KeyCode.RightApple || b == KeyCode.RightWindows);
         }
 
-        internal static bool IsDown(BepInEx.Configuration.KeyboardShortcut shortcut)
+        internal static bool IsDown(KeyboardShortcut shortcut)
         {
             // Native state is used only when every key of the shortcut was sampled this frame;
             // otherwise the input system is tried, then the legacy Input class.
@@ -124,7 +127,7 @@ namespace ContainerCustomizer
         /// <summary>
         /// Uses the same test as IsDown, so the text reported matches the input path really taken.
         /// </summary>
-        internal static string Backend(BepInEx.Configuration.KeyboardShortcut shortcut)
+        internal static string Backend(KeyboardShortcut shortcut)
         {
             return NativeDown.ContainsKey(shortcut.MainKey) && shortcut.Modifiers.All(NativeHeld.ContainsKey)
                 ? "Windows foreground keyboard" : "Unity keyboard";
@@ -140,7 +143,7 @@ namespace ContainerCustomizer
                 _keyboardType = AppDomain.CurrentDomain.GetAssemblies()
                     .Select(a => a.GetType("UnityEngine.InputSystem.Keyboard", false))
                     .FirstOrDefault(t => t != null);
-                _current = _keyboardType?.GetProperty("current", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public);
+                _current = _keyboardType?.GetProperty("current", BindingFlags.Static | BindingFlags.Public);
             }
             var keyboard = _current?.GetValue(null, null);
             if (keyboard == null) return null;
@@ -158,8 +161,8 @@ namespace ContainerCustomizer
                 else if (name == "RightWindows" || name == "RightCommand") name = "rightMeta";
                 else if (name.EndsWith("Arrow", StringComparison.Ordinal)) name = name.Substring(0, name.Length - 5) + "Arrow";
                 name = char.ToLowerInvariant(name[0]) + name.Substring(1) + "Key";
-                property = _keyboardType.GetProperty(name, System.Reflection.BindingFlags.Instance |
-                    System.Reflection.BindingFlags.Public);
+                property = _keyboardType.GetProperty(name, BindingFlags.Instance |
+                    BindingFlags.Public);
                 // A missing property is cached as null as well, so the reflection lookup for each
                 // key runs at most once.
                 Controls[key] = property;
@@ -183,7 +186,7 @@ namespace ContainerCustomizer
             catch { return false; }
         }
 
-        internal static string Describe(BepInEx.Configuration.KeyboardShortcut shortcut)
+        internal static string Describe(KeyboardShortcut shortcut)
         {
             return string.Join(" + ", shortcut.Modifiers.Concat(new[] { shortcut.MainKey }).Select(key =>
             {

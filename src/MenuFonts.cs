@@ -70,7 +70,7 @@ namespace ContainerCustomizer
 
         internal static void Dispose()
         {
-            if (_owned && _chinese != (Font)null) UnityEngine.Object.Destroy(_chinese);
+            if (_owned && _chinese != null) UnityEngine.Object.Destroy(_chinese);
             // Clearing the attempt flag lets the next Apply search again.
             _chinese = null; _owned = false; _attempted = false;
         }
