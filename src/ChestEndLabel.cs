@@ -12,7 +12,7 @@ namespace ContainerCustomizer
         private MeshRenderer _renderer;
         private Transform _icon;
         private Color _color;
-        private float IconSize = 0.11f;
+        private float _iconSize = 0.11f;
         private float _width;
         private float _height;
         private const float Gap = 0.025f;
@@ -25,14 +25,14 @@ namespace ContainerCustomizer
             _height = height;
             // 0.11 is the base icon size in local units, scaled by iconScale; for example
             // iconScale 2 gives 0.22 before fitting.
-            IconSize = 0.11f * iconScale;
+            _iconSize = 0.11f * iconScale;
             if (_icon != null && iconScale != 1f)
             {
                 // Only an enlarged icon is shrunk: it is capped at 90% of the width and at 40% of
                 // the height when text shares the face, otherwise 90%.
-                float fit = Mathf.Min(1f, Mathf.Min(width * 0.9f, height * (text != null ? 0.4f : 0.9f)) / IconSize);
+                float fit = Mathf.Min(1f, Mathf.Min(width * 0.9f, height * (text != null ? 0.4f : 0.9f)) / _iconSize);
                 _icon.localScale = Vector3.Scale(_icon.localScale, new Vector3(fit, fit, 1f));
-                IconSize *= fit;
+                _iconSize *= fit;
             }
             if (_icon != null)
             {
@@ -83,7 +83,7 @@ namespace ContainerCustomizer
 
             // The icon slot and a gap on both sides are kept free; 0.02 is the smallest text
             // height, so a large icon cannot push the scale to zero or below.
-            float textReserve = _icon != null ? _height - 2f * (IconSize + Gap) : _height;
+            float textReserve = _icon != null ? _height - 2f * (_iconSize + Gap) : _height;
             float fit = Mathf.Min(1f, Mathf.Min(_width / bounds.size.x, Mathf.Max(0.02f, textReserve) / bounds.size.y));
             Vector3 scale = new Vector3(fit, fit, 1f);
             _text.transform.localScale = scale;
@@ -94,7 +94,7 @@ namespace ContainerCustomizer
             if (_icon != null)
             {
                 // Sits the icon just under the text's bottom edge, with one Gap in between.
-                _icon.localPosition = new Vector3(0f, -(bounds.size.y * fit * 0.5f + Gap + IconSize * 0.5f), _icon.localPosition.z);
+                _icon.localPosition = new Vector3(0f, -(bounds.size.y * fit * 0.5f + Gap + _iconSize * 0.5f), _icon.localPosition.z);
                 _icon.gameObject.SetActive(true);
             }
             enabled = false;

@@ -114,7 +114,7 @@ namespace ContainerCustomizer
             }
 
             float textHeight = float.IsInfinity(minY) ? 0f : maxY - minY;
-            float baseline = textHeight > 0f ? (minY + maxY) * 0.5f : 0f;
+            float middle = textHeight > 0f ? (minY + maxY) * 0.5f : 0f;
             float[] advances = new float[_text.Length];
             for (int i = 0; i < advances.Length; i++)
             {
@@ -149,13 +149,13 @@ namespace ContainerCustomizer
                 float angle = _angles[i];
                 // The extra 180 degrees turns each glyph to face outward from the axis.
                 Quaternion rotation = Quaternion.Euler(0f, angle * Mathf.Rad2Deg + 180f, 0f);
-                Vector3 normal = new Vector3(Mathf.Sin(angle) * _radius, textY, Mathf.Cos(angle) * _radius);
+                Vector3 position = new Vector3(Mathf.Sin(angle) * _radius, textY, Mathf.Cos(angle) * _radius);
                 Transform textTransform = _text[i].transform;
                 _text[i].color = _colors[i];
                 // Only x is scaled, so the arc fits the width without changing letter height.
                 textTransform.localScale = new Vector3(scale, 1f, 1f);
                 textTransform.localRotation = rotation;
-                textTransform.localPosition = normal - rotation * new Vector3(_bounds[i].center.x * scale, baseline, 0f);
+                textTransform.localPosition = position - rotation * new Vector3(_bounds[i].center.x * scale, middle, 0f);
             }
             if (_icon != null)
             {

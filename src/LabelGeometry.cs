@@ -12,19 +12,19 @@ namespace ContainerCustomizer
         {
             // Keep the old air-path gap for reading-size letters while closing it in
             // proportion as glyphs become larger.
-            float action = Math.Max(0f, Math.Min(1f, (fontScale - 0.5f) / 2.5f));
+            float factor = Math.Max(0f, Math.Min(1f, (fontScale - 0.5f) / 2.5f));
             // The factor runs 0 at fontScale 0.5 to 1 at 3.0, so the gap falls from 7.5% to 2.5%
             // of text height, never below 0.004.
-            return Math.Max(0.004f, textHeight * (0.075f - 0.05f * action));
+            return Math.Max(0.004f, textHeight * (0.075f - 0.05f * factor));
         }
 
         internal static float WordSpace(float textHeight, float fontScale)
         {
             // Reading-size letters keep their original gap. MAX enlarges both glyphs and
             // the space between neighbours so a large title arc remains readable in air.
-            float action = Math.Max(0f, Math.Min(1f, (fontScale - 0.5f) / 2.5f));
+            float factor = Math.Max(0f, Math.Min(1f, (fontScale - 0.5f) / 2.5f));
             // Same 0..1 factor: space falls from 32% to 22% of text height, floored at 0.012.
-            return Math.Max(0.012f, textHeight * (0.32f - 0.1f * action));
+            return Math.Max(0.012f, textHeight * (0.32f - 0.1f * factor));
         }
 
         internal static void ArrangeArc(
@@ -47,12 +47,12 @@ namespace ContainerCustomizer
 
             // Letters are laid from +span/2 downward, centring the word on angle zero; angles must
             // be at least widths.Length long.
-            float course = span * 0.5f;
+            float angle = span * 0.5f;
             for (int i = 0; i < widths.Length; i++)
             {
                 float chord = (float)Math.Atan(widths[i] * horizontalScale / (2f * radius));
-                angles[i] = course - chord;
-                course -= chord * 2f + scaledGap;
+                angles[i] = angle - chord;
+                angle -= chord * 2f + scaledGap;
             }
         }
 
