@@ -69,7 +69,7 @@ namespace ContainerCustomizer
 
         /// <summary>
         /// Rows needed to hold every Emoji entry, rounded up. Each mode uses a block of this many
-        /// rows, sized by Emoji even for pictograms. With 123 entries and 16 columns: (123 + 15) /
+        /// rows, sized by Emoji even for pictograms. With 120 entries and 16 columns: (120 + 15) /
         /// 16 = 8 rows.
         /// </summary>
         private static int RowsPerMode => (Emoji.Length + Columns - 1) / Columns;
@@ -83,10 +83,10 @@ namespace ContainerCustomizer
             if (index < 0 || !EnsureLoaded()) return null;
             // Chooses the vertical block: 0 for pictograms, 1 for original emoji, 2 for the
             // remaining mode.
-            int visual = mode == IconMode.EmojiOriginal ? 1 : mode == IconMode.Pictogram ? 0 : 2;
-            // Cache key unique across modes. With 123 entries, block 2 index 5 gives id 2 * 123 +
-            // 5 = 251.
-            int id = visual * Emoji.Length + index;
+            int block = mode == IconMode.EmojiOriginal ? 1 : mode == IconMode.Pictogram ? 0 : 2;
+            // Cache key unique across modes. With 120 entries, block 2 index 5 gives id 2 * 120 +
+            // 5 = 245.
+            int id = block * Emoji.Length + index;
             // The null check also catches a cached texture that Unity has already destroyed, so it
             // is rebuilt.
             if (Icons.TryGetValue(id, out Texture2D texture) && texture != null) return texture;
@@ -100,7 +100,7 @@ namespace ContainerCustomizer
             int x = (index % Columns) * CellSize;
             // Texture rows count from the bottom, so block 0 sits at the top of the image. With 8
             // rows per block, index 20 in block 0 is at row 3 * 8 - 1 - 0 - 1 = 22.
-            int y = (3 * RowsPerMode - 1 - visual * RowsPerMode - index / Columns) * CellSize;
+            int y = (3 * RowsPerMode - 1 - block * RowsPerMode - index / Columns) * CellSize;
             // Copies the pixels, so the cell stays valid independently of the atlas.
             texture.SetPixels(_atlas.GetPixels(x, y, CellSize, CellSize));
             texture.Apply(false, false);
