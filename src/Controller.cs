@@ -130,7 +130,7 @@ internal sealed class Controller : MonoBehaviour
         }
     }
 
-    private bool ChatHasFocus() => GameUiFocus.BlocksShortcuts();
+    private bool ShortcutsBlocked() => GameUiFocus.BlocksShortcuts();
 
     private bool LookAtContainer(out ContainerHandle handle)
     {
